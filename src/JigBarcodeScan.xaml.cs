@@ -34,6 +34,22 @@ namespace UWBLaserMarkingKr
 
         private void txtJigBarcode_KeyUp(object sender, KeyEventArgs e)
         {
+            if (e.Key == Key.Enter)
+            {
+                if (txtJigBarcode.Text != string.Empty)
+                {
+                    if (CheckJigBarcode(mainWindow.scannedData.ModelNo, txtJigBarcode.Text))
+                    {
+                        DialogResult = true;
+                    }
+                    else
+                    {
+                        Logger.Instance.Warn("Jig barcode doesn't match!");
+                        BKMessageBox.ShowDialog("Jig barcode doesn't match!");
+                        txtJigBarcode.Text = "";
+                    }
+                }
+            }
         }
 
         /// <summary>

@@ -155,6 +155,18 @@ namespace UWBLaserMarkingKr
 
                         if (LotNo1st == "")
                         {
+                            JigBarcodeScan jigBarcodeScan = new JigBarcodeScan(this);
+                            jigBarcodeScan.Owner = this;
+                            jigBarcodeScan.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                            jigBarcodeScan.ShowDialog();
+
+                            if (jigBarcodeScan.DialogResult != true)
+                            {
+                                bResult = false;
+                                bCanceled = true;
+                                return;
+                            }
+
                             LotNo1st = scannedData.LotNo;
 
                             string errorMsg = "";
