@@ -1,7 +1,7 @@
 // Plain stand-in for National Instruments' NI-DAQmx .NET assembly, a device driver that no
 // package registry serves. It holds only the members MainWindow calls. Digital lines are kept in
 // memory by physical channel name: a written line reads back, and a line never written reads
-// high. On a station NI's own NationalInstruments.DAQmx.dll takes its place.
+// high. On a station the project references NI's own NationalInstruments.DAQmx.dll instead.
 using System;
 using System.Collections.Generic;
 
