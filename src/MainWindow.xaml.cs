@@ -766,7 +766,7 @@ namespace UWBLaserMarkingKr
             command.Parameters.AddWithValue("@param4", scannedData.Type);
             command.Parameters.AddWithValue("@param5", scannedData.LotNo);
             command.Parameters.AddWithValue("@param6", scannedData.ProcessLabel);
-            command.Parameters.AddWithValue("@param7", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss", CultureInfo.CreateSpecificCulture("en-US")));
+            command.Parameters.AddWithValue("@param7", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.CreateSpecificCulture("en-US")));
             command.Parameters.AddWithValue("@param8", loginInfo.ID);
             command.Parameters.AddWithValue("@param9", scannedData.RF_SN);
             command.Parameters.AddWithValue("@param10", scannedData.SWVer);
@@ -871,7 +871,7 @@ namespace UWBLaserMarkingKr
             command.Parameters.AddWithValue("@param4", scannedData.Type);
             command.Parameters.AddWithValue("@param5", scannedData.LotNo);
             command.Parameters.AddWithValue("@param6", scannedData.ProcessLabel);
-            command.Parameters.AddWithValue("@param7", DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss", CultureInfo.CreateSpecificCulture("en-US")));
+            command.Parameters.AddWithValue("@param7", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.CreateSpecificCulture("en-US")));
             command.Parameters.AddWithValue("@param8", loginInfo.ID);
             command.Parameters.AddWithValue("@param9", scannedData.RF_SN);
             command.Parameters.AddWithValue("@param10", scannedData.SWVer);
