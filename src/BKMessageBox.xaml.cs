@@ -111,6 +111,9 @@ namespace UWBLaserMarkingKr
                 case MessageBoxImage.Error:
                     str = string.Format("/Resources/warning.png", Array.Empty<object>());
                     break;
+
+                case MessageBoxImage.None:
+                    return;
             }
             Uri uri = new Uri(str, UriKind.RelativeOrAbsolute);
             this.ImageBox.Source = (ImageSource)new BitmapImage(uri);
