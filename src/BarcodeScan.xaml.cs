@@ -65,9 +65,9 @@ namespace UWBLaserMarkingKr
 
             string[] barObj = barcodeInput.Split(';');
 
-            // A label needs at least 8 semicolon-separated fields; fields 1, 4 and 5 are read
-            // below.
-            if (barObj.Count() < 8)
+            // A label needs at least 8 semicolon-separated fields and 26 characters; fields 1, 4
+            // and 5 and the first 26 characters are read below.
+            if (barObj.Count() < 8 || barcodeInput.Length < 26)
             {
                 BKMessageBox.ShowDialog("Please enter the correct label.");
                 mainWindow.DisplayText(mainWindow.Notice, "Please enter the correct label.");
@@ -80,8 +80,7 @@ namespace UWBLaserMarkingKr
             modelInfo.CarModel = barObj[4];
             modelInfo.Type = barObj[5];
 
-            // Assumes the label has at least 26 characters; a shorter one that still has 8 fields
-            // throws here. With hyphens removed, "AB-12-…" becomes "AB12…".
+            // With hyphens removed, "AB-12-…" becomes "AB12…".
             modelInfo.PCBABarcode = barcodeInput.Substring(0, 26).Replace("-", "");
 
             string errorMsg = "";
@@ -141,9 +140,7 @@ namespace UWBLaserMarkingKr
 
             //기존 라벨 출력 여부 체크
             int ret = CheckExistInLaserMarking(ref errorMsg);
-            // -3 (connection failure) is not handled here; it falls through as though there were
-            // no record and processing continues.
-            if (ret == -1 || ret == -2)
+            if (ret == -1 || ret == -2 || ret == -3)
             {
                 //db error
                 BKMessageBox.ShowDialog(errorMsg);
@@ -255,7 +252,7 @@ namespace UWBLaserMarkingKr
                 catch (Exception ex)
                 {
                     errorMsg = "Failed to get EOL data! : " + ex.Message;
-                    Logger.Instance.Error("DB execute error : " + command + " " + ex.Message);
+                    Logger.Instance.Error("DB execute error : " + command.CommandText + " " + ex.Message);
                     ret = false;
                 }
             }
@@ -435,7 +432,7 @@ namespace UWBLaserMarkingKr
                 catch (Exception ex)
                 {
                     errorMsg = "Failed to get EOL Result! : " + ex.Message;
-                    Logger.Instance.Error("DB execute error : " + command + " " + ex.Message);
+                    Logger.Instance.Error("DB execute error : " + command.CommandText + " " + ex.Message);
                     ret = false;
                 }
             }
@@ -574,7 +571,7 @@ namespace UWBLaserMarkingKr
                 catch (Exception ex)
                 {
                     errorMsg = "Failed to get EO No.! : " + ex.Message;
-                    Logger.Instance.Error("DB execute error : " + command + " " + ex.Message);
+                    Logger.Instance.Error("DB execute error : " + command.CommandText + " " + ex.Message);
                     ret = false;
                 }
             }
