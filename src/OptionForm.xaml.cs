@@ -58,6 +58,7 @@ namespace UWBLaserMarkingKr
             // Reloads the config from disk so the fields show the stored values rather than older
             // in-memory ones.
             mainWindow.ReadConfig();
+            config = mainWindow.config;
             UseDB.IsChecked = mainWindow.config.UseDB;
             txtLineNo.Text = mainWindow.config.LineNo;
             txtBaudrate.Text = mainWindow.config.Baudrate.ToString();
@@ -126,19 +127,19 @@ namespace UWBLaserMarkingKr
 
         private void DeleteID_Click(object sender, RoutedEventArgs e)
         {
-            int index = dataGridId.SelectedIndex;
-            if (index < 0)
+            DataRowView selected = dataGridId.SelectedItem as DataRowView;
+            if (selected == null)
                 return;
 
             // The logged-in ID cannot be removed, so the current operator always stays in the
             // list.
-            if (IdTable.Rows[index]["ID"].ToString() == mainWindow.loginInfo.ID)
+            if (selected.Row["ID"].ToString() == mainWindow.loginInfo.ID)
             {
                 BKMessageBox.ShowDialog("You cannot delete yourself!");
                 return;
             }
             // Delete only marks the row; WriteXml on Submit leaves deleted rows out of the file.
-            IdTable.Rows[index].Delete();
+            selected.Row.Delete();
         }
 
         private void Submit_Click(object sender, RoutedEventArgs e)
