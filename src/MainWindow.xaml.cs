@@ -167,8 +167,6 @@ namespace UWBLaserMarkingKr
                                 return;
                             }
 
-                            LotNo1st = scannedData.LotNo;
-
                             string errorMsg = "";
                             if (!LaserStart(ref errorMsg))
                             {
@@ -177,8 +175,12 @@ namespace UWBLaserMarkingKr
                                     Notice.Text = errorMsg;
                                 }));
 
+                                bResult = false;
+                                bCanceled = true;
                                 return;
                             }
+
+                            LotNo1st = scannedData.LotNo;
                         }
 
                         // 바코드 라벨 데이터를 각 텍스트 박스에 뿌려준다
@@ -265,10 +267,21 @@ namespace UWBLaserMarkingKr
                 }
 
                 NationalInstruments.DAQmx.Task digitalReadTask = new NationalInstruments.DAQmx.Task();
-                digitalReadTask.DIChannels.CreateChannel(config.DaqInputPort, "", ChannelLineGrouping.OneChannelForAllLines);
+                DigitalSingleChannelReader reader;
+                try
+                {
+                    digitalReadTask.DIChannels.CreateChannel(config.DaqInputPort, "", ChannelLineGrouping.OneChannelForAllLines);
 
-                //Create a Digital Reader 
-                DigitalSingleChannelReader reader = new DigitalSingleChannelReader(digitalReadTask.Stream);
+                    //Create a Digital Reader 
+                    reader = new DigitalSingleChannelReader(digitalReadTask.Stream);
+                }
+                catch (Exception ex)
+                {
+                    Logger.Instance.Error("DAQ read " + ex.Message);
+                    DisplayText(Notice, "DAQ read " + ex.Message);
+                    digitalReadTask.Dispose();
+                    break;
+                }
 
                 Logger.Instance.Debug("initializing input port ");
 
@@ -354,6 +367,7 @@ namespace UWBLaserMarkingKr
 
                     Thread.Sleep(800);
                 }
+                digitalReadTask.Dispose();
 
 
                 ////////////////////DB저장
@@ -720,6 +734,8 @@ namespace UWBLaserMarkingKr
                 {
                     errorMsg = "Failed to get data from DB. \r\nPlease check DB table or fields. " + ex.Message;
                     Logger.Instance.Error("DB execute error : " + command.CommandText);
+                    conn.Close();
+                    return bRet;
                 }
 
                 if (!bDataExist)
