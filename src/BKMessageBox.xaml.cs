@@ -101,22 +101,22 @@ namespace UWBLaserMarkingKr
             switch (icon)
             {
                 case MessageBoxImage.Question:
-                    str = string.Format("/Resources/question.png", Array.Empty<object>());
+                    str = "/Resources/question.png";
                     break;
 
                 case MessageBoxImage.Information:
-                    str = string.Format("/Resources/info.png", Array.Empty<object>());
+                    str = "/Resources/info.png";
                     break;
 
                 case MessageBoxImage.Error:
-                    str = string.Format("/Resources/warning.png", Array.Empty<object>());
+                    str = "/Resources/warning.png";
                     break;
 
                 case MessageBoxImage.None:
                     return;
             }
             Uri uri = new Uri(str, UriKind.RelativeOrAbsolute);
-            this.ImageBox.Source = (ImageSource)new BitmapImage(uri);
+            this.ImageBox.Source = new BitmapImage(uri);
         }
 
         private void OK_Click(object sender, RoutedEventArgs e)
