@@ -133,7 +133,7 @@ namespace UWBLaserMarkingKr
         public void SendToLaserMarking(string toSend)
         { 
             byte[] byte_stx = { 0x02 };
-            byte[] byte_lf = { 0x03 };
+            byte[] byte_etx = { 0x03 };
             serialPort.Write(byte_stx, 0, byte_stx.Length);
             System.Threading.Thread.Sleep(1);
 
@@ -141,7 +141,7 @@ namespace UWBLaserMarkingKr
             serialPort.Write(byte_toSend, 0, byte_toSend.Length);
             System.Threading.Thread.Sleep(1);
 
-            serialPort.Write(byte_lf, 0, byte_lf.Length);
+            serialPort.Write(byte_etx, 0, byte_etx.Length);
 
             Logger.Instance.Debug(" >> " + toSend);            
         }
@@ -153,9 +153,8 @@ namespace UWBLaserMarkingKr
         public string ReceiveToLaserMarking()
         {
             int cnt = 0;
-            byte[] data = { };
-            data = new byte[2048];
-            byte stx = 0x03;
+            byte[] data = new byte[2048];
+            byte etx = 0x03;
             int size = 0;
             int pos = 0;
             string recvStr = "";
@@ -172,7 +171,7 @@ namespace UWBLaserMarkingKr
                             serialPort.Read(data, pos, 1);
                             pos++;
                             cnt++;
-                            if (stx.CompareTo(data[pos - 1]) == 0)
+                            if (etx.CompareTo(data[pos - 1]) == 0)
                             {
                                 StringBuilder recvHex = new StringBuilder();
                                 for (int dup = 0; dup < cnt; dup++)
