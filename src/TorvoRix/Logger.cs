@@ -60,7 +60,7 @@ namespace TorvoRix
 
         public void Debug(string log)
         {
-            if ((LogLevel & 1) == 1)
+            if ((LogLevel & (int)LOG_LEVEL.DEBUG) == (int)LOG_LEVEL.DEBUG)
             {
                 Log("[Debug] " + log);
             }
@@ -68,7 +68,7 @@ namespace TorvoRix
 
         public void Info(string log)
         {
-            if ((LogLevel & 2) == 2)
+            if ((LogLevel & (int)LOG_LEVEL.INFO) == (int)LOG_LEVEL.INFO)
             {
                 Log("[Info] " + log);
             }
@@ -76,7 +76,7 @@ namespace TorvoRix
 
         public void Warn(string log)
         {
-            if ((LogLevel & 4) == 4)
+            if ((LogLevel & (int)LOG_LEVEL.WARN) == (int)LOG_LEVEL.WARN)
             {
                 Log("[Warn] " + log);
             }
@@ -84,7 +84,7 @@ namespace TorvoRix
 
         public void Error(string log)
         {
-            if ((LogLevel & 8) == 8)
+            if ((LogLevel & (int)LOG_LEVEL.ERROR) == (int)LOG_LEVEL.ERROR)
             {
                 Log("[Error] " + log);
             }
