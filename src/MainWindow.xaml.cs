@@ -1108,9 +1108,7 @@ namespace UWBLaserMarkingKr
                                 MemoryStream memory = new MemoryStream();
 
                                 bitmap.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
-                                System.Windows.Media.Imaging.BitmapFrame bmpFrame_var = System.Windows.Media.Imaging.BitmapFrame.Create(memory);
-
-                                ImgDBStatus.Source = bmpFrame_var;
+                                ImgDBStatus.Source = System.Windows.Media.Imaging.BitmapFrame.Create(memory);
                             }
                         }
                         break;
@@ -1121,9 +1119,7 @@ namespace UWBLaserMarkingKr
                                 MemoryStream memory = new MemoryStream();
 
                                 bitmap.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
-                                System.Windows.Media.Imaging.BitmapFrame bmpFrame_var = System.Windows.Media.Imaging.BitmapFrame.Create(memory);
-
-                                ImgDBStatus.Source = bmpFrame_var;
+                                ImgDBStatus.Source = System.Windows.Media.Imaging.BitmapFrame.Create(memory);
                             }
                         }
                         break;
@@ -1134,9 +1130,7 @@ namespace UWBLaserMarkingKr
                                 MemoryStream memory = new MemoryStream();
 
                                 bitmap.Save(memory, System.Drawing.Imaging.ImageFormat.Png);
-                                System.Windows.Media.Imaging.BitmapFrame bmpFrame_var = System.Windows.Media.Imaging.BitmapFrame.Create(memory);
-
-                                ImgDBStatus.Source = bmpFrame_var;
+                                ImgDBStatus.Source = System.Windows.Media.Imaging.BitmapFrame.Create(memory);
                             }
                         }
                         break;
@@ -1174,13 +1168,11 @@ namespace UWBLaserMarkingKr
 
         public bool ReadConfig()
         {
-            string configFile = ConfigFile;
-
-            if (File.Exists(configFile))
+            if (File.Exists(ConfigFile))
             {
                 try
                 {
-                    using (StreamReader objStreamReader = new StreamReader(configFile))
+                    using (StreamReader objStreamReader = new StreamReader(ConfigFile))
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(Config));
                         config = (Config)serializer.Deserialize(objStreamReader);
@@ -1205,12 +1197,12 @@ namespace UWBLaserMarkingKr
         {
             if (File.Exists(dbInfoFile))
             {
-                XmlDocument ConfigFile = new XmlDocument();
+                XmlDocument xmlDoc = new XmlDocument();
                 try
                 {
-                    ConfigFile.Load(dbInfoFile);
+                    xmlDoc.Load(dbInfoFile);
 
-                    XmlNode root = ConfigFile.SelectSingleNode("/DBInfo");
+                    XmlNode root = xmlDoc.SelectSingleNode("/DBInfo");
 
                     if (root != null)
                     {
