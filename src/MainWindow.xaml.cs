@@ -442,7 +442,7 @@ namespace UWBLaserMarkingKr
 
         private bool LabelDataSend(ref string response)
         {
-            string mmdd = scannedData.SWVer.Replace(".", "");
+            string swVersion = scannedData.SWVer.Replace(".", "");
             string date = scannedData.RF_SN.Substring(0, 6);
 
             laserLabelData.Serial = scannedData.RF_SN;
@@ -457,7 +457,7 @@ namespace UWBLaserMarkingKr
             dataMatrixText += "A" + laserLabelData.Serial + DataMatrix.SEPERATOR;
 
 
-            dataMatrixText += "1A" + dataMatrixInfo.SpecialInfo + mmdd + DataMatrix.SEPERATOR;
+            dataMatrixText += "1A" + dataMatrixInfo.SpecialInfo + swVersion + DataMatrix.SEPERATOR;
             dataMatrixText += "C" + scannedData.PCBABarcode.Replace("-", "") + DataMatrix.TRAILER;
 
             laserLabelData.QRDataMatrix = dataMatrixText;
@@ -469,7 +469,7 @@ namespace UWBLaserMarkingKr
             checkQR.AlcCode = "S" + scannedData.ALCCode;
             checkQR.EoNo = "E" + scannedData.EONo;
             checkQR.Data5 = "T" + date + dataMatrixInfo._4M + "A" + laserLabelData.Serial;
-            checkQR.Special = "1A" + dataMatrixInfo.SpecialInfo + mmdd;
+            checkQR.Special = "1A" + dataMatrixInfo.SpecialInfo + swVersion;
             checkQR.PCBABarcode = "C" + scannedData.PCBABarcode.Replace("-", "");
 
             if (!serialComm.IsOpen())
