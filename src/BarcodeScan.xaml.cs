@@ -451,7 +451,7 @@ namespace UWBLaserMarkingKr
                                                 "uid = {1}; pwd = {2}; " +
                                                 "database = {3}", dbConf.IP, dbConf.UserID, dbConf.Pwd, dbName);
 
-            sqlConnection = new System.Data.SqlClient.SqlConnection();
+            sqlConnection = new SqlConnection();
             sqlConnection.ConnectionString = connectionString;
 
             try
