@@ -60,12 +60,12 @@ namespace UWBLaserMarkingKr
         {
             if (File.Exists(jigBarcodeFile))
             {
-                XmlDocument xmlSystem = new XmlDocument();
+                XmlDocument xmlDoc = new XmlDocument();
 
                 try
                 {
-                    xmlSystem.Load(jigBarcodeFile);
-                    XmlNode root = xmlSystem.SelectSingleNode("/JigBarcode");
+                    xmlDoc.Load(jigBarcodeFile);
+                    XmlNode root = xmlDoc.SelectSingleNode("/JigBarcode");
                     if (root != null)
                     {
                         if (root[partNo] == null)
